@@ -18,7 +18,7 @@ public static class Program
 {
     public const float Frame = 0.02f;
 
-    static readonly string[] ScoreTexts = { "_scoreText", "_bestScoreText", "_timeText", "_bestTimeText",
+    public static readonly string[] ScoreTexts = { "_scoreText", "_bestScoreText", "_timeText", "_bestTimeText",
         "_percentText", "_bestPercentText", "_percentagesText", "_bestPercentagesText" };
 
     public static Scene Build()
