@@ -68,7 +68,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
         internal bool awake, started;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
@@ -98,7 +98,7 @@ namespace UnityEngine
             set => localPosition = _parent is null ? value : value - _parent.position;
         }
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
 
         public void SetParent(Transform newParent)
         {
