@@ -53,7 +53,7 @@ public class EnemyMovement : MonoBehaviour
         audioManager.Play("enemyHit", transform.position);
         --shotsToDie;
         // isDying stops further arrows that land in the 0.2 s before Destroy from repeating the
-        // death effects.
+        // death effects or hurting the dying enemy.
         if(shotsToDie <= 0 && !isDying) 
         {   
             bloodVFX.SetTrigger("isDead");
@@ -68,7 +68,7 @@ public class EnemyMovement : MonoBehaviour
             myBodyCollider.enabled = false;
             Destroy(gameObject, 0.2f);
         } 
-        else {
+        else if (!isDying) {
             bloodVFX.SetTrigger("isHurt");
             ReddenColor();
             SpeedUp();

@@ -199,6 +199,10 @@ public class GameTests
         Assert.Equal(1, Played("enemyDie"));
         Assert.Equal(1, Played("angryEnemyScream"));
         Assert.False(scene.enemy.GetComponent<CircleCollider2D>().enabled);
+        enemy.ProcessShot();
+        Program.Run(Frame);
+        Assert.Equal("isDead", Blood.triggers.Last());
+        Assert.Equal(3f * 1.3f, Velocity(scene.enemy).x);
         Assert.True(scene.enemy);
         Program.Run(0.2f);
         Assert.False(scene.enemy);
