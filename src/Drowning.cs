@@ -117,8 +117,8 @@ public class Drowning : MonoBehaviour
         _drownFactor = Mathf.Clamp(_drownFactor, 0f, 1.5f);
         _vignette.intensity.value = _drownFactor;
 
-        Vector2 virtualPosition = Camera.main.WorldToViewportPoint(_player.transform.position);
-        _vignette.center.value = virtualPosition;
+        Vector2 viewportPosition = Camera.main.WorldToViewportPoint(_player.transform.position);
+        _vignette.center.value = viewportPosition;
     }
 
     private void AdjustDistortion()
