@@ -63,7 +63,7 @@ public class Arrow : MonoBehaviour
             if (other.gameObject.tag == "MovingPlatform")
             {
                 // Parenting to the platform's parent makes a stuck arrow ride along with it.
-                transform.SetParent(other.transform.parent.transform);
+                transform.SetParent(other.transform.parent);
             }
         }
     }

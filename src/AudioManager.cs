@@ -130,7 +130,7 @@ public class AudioManager : MonoBehaviour
         // frame.
         yield return delay > Mathf.Epsilon ? new WaitForSeconds(delay) : null; // deciding to wait for delay
         GameObject sfxObject = new GameObject();
-        AudioSource source = sfxObject.AddComponent(typeof(AudioSource)) as AudioSource;
+        AudioSource source = sfxObject.AddComponent<AudioSource>();
         sfxObject.transform.position = position;
 
         try

@@ -145,11 +145,9 @@ public class FinalScores : MonoBehaviour
         List<string> bestPercentString = new List<string>();
         if(bestPercentages.Count > 0) {
             for(int i=0; i < bestPercentages.Count; ++i) {
-                float p = bestPercentages[i];
-                bestPercentString.Add(Mathf.FloorToInt(p).ToString() + "%");
+                bestPercentString.Add(Mathf.FloorToInt(bestPercentages[i]).ToString() + "%");
             }
-            _bestPercentagesText.text = string.Join("\n",
-                bestPercentString.Select(s => s).ToArray());
+            _bestPercentagesText.text = string.Join("\n", bestPercentString.ToArray());
         } else {
             // With nothing stored, a single 0% is shown.
             _bestPercentagesText.text = "0%";

@@ -39,9 +39,9 @@ namespace UnityEngine
             transform = AddComponent<Transform>();
         }
 
-        public Component AddComponent(Type componentType)
+        public T AddComponent<T>() where T : Component, new()
         {
-            var component = (Component)Activator.CreateInstance(componentType);
+            var component = new T();
             component.gameObject = this;
             components.Add(component);
             Engine.components.Add(component);
@@ -49,7 +49,6 @@ namespace UnityEngine
             return component;
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public void SetActive(bool value)
