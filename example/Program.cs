@@ -1,4 +1,4 @@
-// The start: does the host's part that Unity would. It builds the level in code, as the scene file would,
+// An example that does the host's part that Unity would. It builds the level in code, as the scene file would,
 // steps frames, delivers the contacts that the physics engine would, and prints what happens.
 using System.Collections.Generic;
 using System.Linq;
